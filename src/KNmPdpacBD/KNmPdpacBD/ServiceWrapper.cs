@@ -1,0 +1,17 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    //Abre el canal WCF hacia net.tcp://{valueA}/{valueB}: valueA es host:puerto del servidor y valueB el nombre del servicio.
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            factory.Open();
+            Channel = factory.CreateChannel();
+        }
+    }
+}
