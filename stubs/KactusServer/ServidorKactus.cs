@@ -46,6 +46,11 @@ namespace KactusServer
             }
         }
 
+        static string Campo(object[] pDataIN, int indice)
+        {
+            return pDataIN != null && pDataIN.Length > indice ? Convert.ToString(pDataIN[indice]) : "";
+        }
+
         static List<object[]> Filas(string ProviderName)
         {
             List<object[]> filas;
@@ -133,8 +138,8 @@ namespace KactusServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string pUsuario = pDataIN != null && pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
-            string pClave = pDataIN != null && pDataIN.Length > 1 ? Convert.ToString(pDataIN[1]) : "";
+            string pUsuario = Campo(pDataIN, 0);
+            string pClave = Campo(pDataIN, 1);
             pDataOUT = null;
             if (pUsuario == "" || pClave == "")
             {
@@ -185,7 +190,7 @@ namespace KactusServer
         public void AsignaEmpresa(object[] pDataIN)
         {
             ValidarSesion();
-            string pEmpresa = pDataIN != null && pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
+            string pEmpresa = Campo(pDataIN, 0);
             if (pEmpresa == "")
             {
                 throw new FaultException("Empresa vacía");
