@@ -51,14 +51,18 @@ namespace KactusServer
             return pDataIN != null && pDataIN.Length > indice ? Convert.ToString(pDataIN[indice]) : "";
         }
 
-        static List<object[]> Filas(string ProviderName)
+        //Copia de las filas del proveedor, como object[] que se pueda serializar.
+        static object[] Filas(string ProviderName)
         {
-            List<object[]> filas;
-            if (!tablas.TryGetValue(ProviderName, out filas))
+            lock (tablas)
             {
-                throw new FaultException("Proveedor desconocido: " + ProviderName);
+                List<object[]> filas;
+                if (!tablas.TryGetValue(ProviderName, out filas))
+                {
+                    throw new FaultException("Proveedor desconocido: " + ProviderName);
+                }
+                return filas.ToArray<object>();
             }
-            return filas;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -79,11 +83,7 @@ namespace KactusServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             ValidarSesion();
-            object[] filas;
-            lock (tablas)
-            {
-                filas = Filas(ProviderName).ToArray<object>();
-            }
+            object[] filas = Filas(ProviderName);
             if (Count >= 0)
             {
                 filas = filas.Take(Count).ToArray();
@@ -121,10 +121,7 @@ namespace KactusServer
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             ValidarSesion();
-            lock (tablas)
-            {
-                return Filas(ProviderName).FirstOrDefault(fila => fila.Length > 0 && Equals(fila[0], Row));
-            }
+            return Filas(ProviderName).Cast<object[]>().FirstOrDefault(fila => fila.Length > 0 && Equals(fila[0], Row));
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
@@ -210,10 +207,7 @@ namespace KactusServer
                 pStError = "Sentencia no soportada: " + sentencia;
                 return 1;
             }
-            lock (tablas)
-            {
-                pDataOUT = Filas(sentencia.Substring(consulta.Length).Trim()).ToArray<object>();
-            }
+            pDataOUT = Filas(sentencia.Substring(consulta.Length).Trim());
             return 0;
         }
     }
