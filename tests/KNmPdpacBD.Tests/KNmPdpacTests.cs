@@ -148,7 +148,9 @@ namespace KNmPdpacBD.Tests
             using (KNmPdpac kactus = Ingresar())
             {
                 servidor.Detener();
+                Exception sinServidor = Record.Exception(() => Agregar(kactus, "RECONEXION", new object[0]));
                 servidor.Iniciar();
+                Assert.IsType<COMException>(sinServidor);
                 Agregar(kactus, "RECONEXION", new object[] { new object[] { 9, "Sol" } });
                 int registros;
                 Assert.Equal(new object[] { new object[] { 9, "Sol" } }, Registros(kactus, "RECONEXION", -1, out registros));

@@ -330,13 +330,13 @@ namespace KNmPdpacBD
             {
                 p_data_out = 0;
                 p_txtError = eC.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exTou)
             {
                 p_data_out = 0;
                 p_txtError = exTou.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
