@@ -1,4 +1,4 @@
-// Stand-in for the Kactus application server (which can't be had): hosts IPdpacWCF over net.tcp with in-memory tables, replies computed from each call.
+// Stand-in for the Kactus application server (which can't be had): hosts IKNmPdpacWCF over net.tcp with in-memory tables, replies computed from each call.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,12 +8,12 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
-using PdpacBridge.ServiceReference;
+using KNmPdpacBD.ServiceReference;
 
 namespace KactusServer
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
-    public class ServidorKactus : IPdpacWCF
+    public class ServidorKactus : IKNmPdpacWCF
     {
         static readonly Dictionary<string, List<object[]>> tablas = new Dictionary<string, List<object[]>>();
         static readonly Dictionary<string, object> parametros = new Dictionary<string, object>();
@@ -25,7 +25,7 @@ namespace KactusServer
         {
             string puerto = args.Length > 0 ? args[0] : "8734";
             ServiceHost host = new ServiceHost(typeof(ServidorKactus));
-            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IPdpacWCF), new NetTcpBinding(SecurityMode.None), new Uri("net.tcp://localhost:" + puerto + "/KNmPdpacWCF"), new Uri("net.tcp://127.0.0.1:" + puerto + "/KNmPdpacWCF"));
+            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKNmPdpacWCF), new NetTcpBinding(SecurityMode.None), new Uri("net.tcp://localhost:" + puerto + "/KNmPdpacWCF"), new Uri("net.tcp://127.0.0.1:" + puerto + "/KNmPdpacWCF"));
             foreach (OperationDescription operacion in endpoint.Contract.Operations)
             {
                 operacion.Behaviors.Remove<DataContractSerializerOperationBehavior>();

@@ -1,7 +1,7 @@
 using System;
 using KactusDiscovery;
 using System.Runtime.InteropServices;
-using PdpacBridge.ServiceReference;
+using KNmPdpacBD.ServiceReference;
 using System.ServiceModel;
 
 namespace KNmPdpacBD
@@ -30,7 +30,7 @@ namespace KNmPdpacBD
         public KNmPdpac()
         {
         }
-        IPdpacWCF com = null;
+        IKNmPdpacWCF com = null;
         object g_data_in;
         object g_data_out;
         string g_Txterror;
@@ -50,7 +50,7 @@ namespace KNmPdpacBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            ServiceWrapper<IPdpacWCF> channel1 = new ServiceWrapper<IPdpacWCF>(valueA, valueB);
+            ServiceWrapper<IKNmPdpacWCF> channel1 = new ServiceWrapper<IKNmPdpacWCF>(valueA, valueB);
             com = channel1.Channel;
         }
 

@@ -1,10 +1,10 @@
-namespace PdpacBridge.ServiceReference {
+namespace KNmPdpacBD.ServiceReference {
     using System;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://kactus", ConfigurationName="ServiceReference.IKNmPdpacWCF", SessionMode=System.ServiceModel.SessionMode.Required)]
-    public interface IPdpacWCF {
+    public interface IKNmPdpacWCF {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPdpacWCF/AS_ApplyUpdates", ReplyAction="http://kactus/IKNmPdpacWCF/AS_ApplyUpdatesResponse")]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
