@@ -10,7 +10,7 @@ namespace KNmPdpacBD
     [Guid("C6BF4EAF-053F-46FA-A782-9BAEE68F71E5")]
     public interface IKNmPdpac
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -34,24 +34,23 @@ namespace KNmPdpacBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_servidor = null;
+        string g_servicio = null;
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_servicio);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
         //Inicializar variable especialmente en esta función
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IKNmPdpacWCF> channel1 = new ServiceWrapper<IKNmPdpacWCF>(valueA, valueB);
-            com = channel1.Channel;
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
+            com = new ServiceWrapper<IKNmPdpacWCF>(pStServidor, pStServicio).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

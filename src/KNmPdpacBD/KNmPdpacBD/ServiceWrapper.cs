@@ -2,14 +2,14 @@ using System.ServiceModel;
 
 namespace KactusDiscovery
 {
-    //Abre el canal WCF hacia net.tcp://{valueA}/{valueB}: valueA es host:puerto del servidor y valueB el nombre del servicio.
+    //Abre el canal WCF hacia net.tcp://{servidor}/{servicio}: servidor es host:puerto.
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string servicio)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + servidor + "/" + servicio));
             factory.Open();
             Channel = factory.CreateChannel();
         }
